@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+
+
+namespace Infrastructure
+{
+    [DataContract]
+    public class DataContractRequestExtension
+    {
+        [DataMember]
+        public RequestExtension Extension;
+    }
+}

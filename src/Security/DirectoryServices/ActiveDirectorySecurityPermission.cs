@@ -41,7 +41,7 @@ namespace Infrastructure.Security.DirectoryServices
         #endregion
 
 
-        void IPermission.Demand()
+        public void Demand()
         {
             if (!EMail.IsActiveDirectoryMemberOf(GroupName))
             {

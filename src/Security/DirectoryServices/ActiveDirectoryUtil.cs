@@ -37,11 +37,12 @@ namespace Infrastructure.Security.DirectoryServices
 
             var escapedEmail = (email ?? string.Empty).Replace("\\", "\\5c").Replace("*", "\\2a").Replace("(", "\\28").Replace(")", "\\29").Replace("\0", "\\00");
 
-            string filter = String.Format("(&(objectCategory=user) (mail={0}))", escapedEmail);
+            string filter = String.Format("(&(objectCategory=user)(mail={0}))", escapedEmail);
 
             string[] _PROPERTIES_TO_LOAD = { "memberof" };
 
-            using (var bodySearcher = new DirectorySearcher(filter, _PROPERTIES_TO_LOAD))
+            using (var root = new DirectoryEntry())
+            using (var bodySearcher = new DirectorySearcher(root, filter, _PROPERTIES_TO_LOAD))
             {
                 //only one result is expected. 
                 var searchResult = bodySearcher.FindOne();

@@ -28,7 +28,7 @@ namespace Infrastructure.Communication.MessagePassing
         {
             pipeStream.Write( buffer, 0, buffer.Length );
 
-            pipeStream.WaitForPipeDrain();
+            try { pipeStream.WaitForPipeDrain(); } catch( System.PlatformNotSupportedException ) { }
         }
 
         public void SendMessage( int message_id, byte[] buffer )

@@ -50,25 +50,29 @@ namespace Infrastructure.Communication.MessagePassing
 
         private void ReceiveMessage( Action<int, byte[]> receiver_message_loop, Action<Exception> receiver_message_loop_exception_handler )
         {
-            while( 0 == this.Shutdown_ )
+            using( var pipe = new NamedPipeServerStream( this.Locator_, PipeDirection.In, Environment.ProcessorCount * 2, PipeTransmissionMode.Byte, PipeOptions.None ) )
             {
-                try
+                while( 0 == this.Shutdown_ )
                 {
-                    using( var pipe = new NamedPipeServerStream( this.Locator_, PipeDirection.In, Environment.ProcessorCount * 2, PipeTransmissionMode.Byte, PipeOptions.None ) )
+                    try
                     {
                         pipe.WaitForConnection();
 
-                        var message_id = ByteArrayToInt32( this.ReadFromPipe( pipe, 4 ) );
+                        try
+                        {
+                            var message_id = ByteArrayToInt32( this.ReadFromPipe( pipe, 4 ) );
 
-                        var buffer_size = ByteArrayToInt32( this.ReadFromPipe( pipe, 4 ) );
+                            var buffer_size = ByteArrayToInt32( this.ReadFromPipe( pipe, 4 ) );
 
-                        var buffer = this.ReadFromPipe( pipe, buffer_size );
+                            var buffer = this.ReadFromPipe( pipe, buffer_size );
 
-                        receiver_message_loop( message_id, buffer );
+                            receiver_message_loop( message_id, buffer );
+                        }
+                        finally { pipe.Disconnect(); }
                     }
+                    catch( IOException ) { }
+                    catch( Exception ex ) { if( null != receiver_message_loop_exception_handler ) receiver_message_loop_exception_handler( ex ); else throw; }
                 }
-                catch( IOException ) { }
-                catch( Exception ex ) { if( null != receiver_message_loop_exception_handler ) receiver_message_loop_exception_handler( ex ); else throw; }
             }
         }
 

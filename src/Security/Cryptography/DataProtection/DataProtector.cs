@@ -19,7 +19,7 @@ namespace Infrastructure.Security.Cryptography.DataProtection
         /// intended to be paired with DecrypServer namespace
         /// </summary>
         private const string PIPE_SERVER_NAME = "DECRYPTORPIPE";
-        private const int BUFFER_SIZE = 512;
+        private const int BUFFER_SIZE = 4096;
 
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace Infrastructure.Security.Cryptography.DataProtection
                 var data = new Data { EncryptedData = encryptedData, Entropy = entropy, UseLocalMachine = useLocalMachine };
                 Send(stream, data);
 
-                stream.WaitForPipeDrain();
+                try { stream.WaitForPipeDrain(); } catch (System.PlatformNotSupportedException) { }
                 return Receive<string>(stream);
             }
         }
@@ -77,7 +77,7 @@ namespace Infrastructure.Security.Cryptography.DataProtection
 
                 Send(stream, decryptedData);
 
-                stream.WaitForPipeDrain();
+                try { stream.WaitForPipeDrain(); } catch (System.PlatformNotSupportedException) { }
                 stream.Disconnect();
             }
         }

@@ -102,6 +102,7 @@ namespace Infrastructure.Tests
             Assert.Equal("", StringUtil.ToValueOrEmpty((object)DBNull.Value));
             Assert.Equal("", StringUtil.ToValueOrEmpty((object)"NULL"));
             Assert.Equal("x", StringUtil.ToValueOrEmpty((object)"x"));
+            Assert.Equal("42", StringUtil.ToValueOrEmpty((object)42));
         }
 
         public class Person

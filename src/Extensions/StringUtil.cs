@@ -29,7 +29,7 @@ namespace Infrastructure.Extensions
         /// </returns>
         public static string ToValueOrEmpty(object value)
         {
-            return null != value && value.ToString().ToUpper().CompareTo("NULL") == 0 ? "" : null == value || DBNull.Value == value ? string.Empty : (string)value;
+            return null != value && value.ToString().ToUpper().CompareTo("NULL") == 0 ? "" : null == value || DBNull.Value == value ? string.Empty : value.ToString();
         }
    }
 }

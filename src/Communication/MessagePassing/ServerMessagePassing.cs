@@ -30,20 +30,22 @@ namespace Infrastructure.Communication.MessagePassing
 
         private byte[] ReadFromPipe( PipeStream pipeStream, int size )
         {
-            var buffer = new byte[ size ];
+            var buffer = new byte[ Math.Max( 0, Math.Min( size, 4096 ) ) ];
 
             var bytesRead = 0;
 
             while( bytesRead < size )
             {
-                var count = pipeStream.Read( buffer, bytesRead, size - bytesRead );
+                if( bytesRead == buffer.Length ) Array.Resize( ref buffer, (int) Math.Min( size, 2L * buffer.Length ) );
+
+                var count = pipeStream.Read( buffer, bytesRead, buffer.Length - bytesRead );
 
                 if( 0 == count ) break;
 
                 bytesRead += count;
             }
 
-            if( bytesRead != size ) throw new InvalidOperationException( string.Format( "Invalid read. Read Requested = {0}, Read Executed = {1}", size, bytesRead ) );
+            if( bytesRead != size ) throw new EndOfStreamException( string.Format( "Invalid read. Read Requested = {0}, Read Executed = {1}", size, bytesRead ) );
 
             return buffer;
         }
@@ -57,6 +59,8 @@ namespace Infrastructure.Communication.MessagePassing
                     try
                     {
                         pipe.WaitForConnection();
+
+                        if( 0 != this.Shutdown_ ) break;
 
                         try
                         {

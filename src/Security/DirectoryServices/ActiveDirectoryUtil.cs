@@ -97,7 +97,7 @@ namespace Infrastructure.Security.DirectoryServices
             const int logon32LogonNetwork = 3;
             const int logon32ProviderDefault = 0;
 
-            var username = userIdKind == UserIdEnum.EMail ? userId.Substring(0, userId.IndexOf('@')) : userId;
+            var username = userIdKind == UserIdEnum.EMail ? userId.Split('@')[0] : userId;
             var handle = IntPtr.Zero;
             var logon = false;
             try

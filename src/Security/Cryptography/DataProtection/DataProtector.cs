@@ -11,6 +11,25 @@ namespace Infrastructure.Security.Cryptography.DataProtection
     }
 
     /// <summary>
+    /// Binds only the type that a receiver expects.
+    /// </summary>
+    internal sealed class ExpectedTypeBinder : System.Runtime.Serialization.SerializationBinder
+    {
+        private readonly System.Type Expected_;
+
+        public ExpectedTypeBinder(System.Type expected)
+        {
+            Expected_ = expected;
+        }
+
+        public override System.Type BindToType(string assemblyName, string typeName)
+        {
+            if (typeName == Expected_.FullName && assemblyName == Expected_.Assembly.FullName) return Expected_;
+            throw new System.Runtime.Serialization.SerializationException(string.Format("{0}, {1} isn't {2}", typeName, assemblyName, Expected_.AssemblyQualifiedName));
+        }
+    }
+
+    /// <summary>
     /// Exchanges decryption requests and responses over a named pipe.
     /// </summary>
     public static class StreamMessaging
@@ -30,16 +49,14 @@ namespace Infrastructure.Security.Cryptography.DataProtection
 
         public static void Send<T>(System.IO.Stream stream, T data)
         {
-            var buffer = new byte[BUFFER_SIZE];
-            new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(new System.IO.MemoryStream(buffer), data);
-            stream.Write(buffer, 0, buffer.Length);
+            var buffer = new System.IO.MemoryStream(BUFFER_SIZE);
+            new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(buffer, data);
+            stream.Write(buffer.GetBuffer(), 0, (int)buffer.Length);
         }
 
         public static T Receive<T>(System.IO.Stream stream)
         {
-            var buffer = new byte[BUFFER_SIZE];
-            stream.Read(buffer, 0, buffer.Length);
-            return (T)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(new System.IO.MemoryStream(buffer));
+            return (T)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new ExpectedTypeBinder(typeof(T)) }.Deserialize(stream);
         }
 
         /// <summary>

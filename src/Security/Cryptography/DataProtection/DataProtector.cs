@@ -38,7 +38,7 @@ namespace Infrastructure.Security.Cryptography.DataProtection
         /// intended to be paired with DecrypServer namespace
         /// </summary>
         private const string PIPE_SERVER_NAME = "DECRYPTORPIPE";
-        private const int BUFFER_SIZE = 4096;
+        private const int BUFFER_SIZE = 512;
 
 
         /// <summary>

@@ -1,102 +1,37 @@
-using System.IO.Pipes;
+using System.Security.Cryptography;
+using System.Text;
+using System;
 
 namespace Infrastructure.Security.Cryptography.DataProtection
 {
-    [System.Serializable]
-    public class Data
+    public static class DataProtector
     {
-        public string EncryptedData;
-        public string Entropy;
-        public bool UseLocalMachine;
-    }
-
-    /// <summary>
-    /// Binds only the type that a receiver expects.
-    /// </summary>
-    internal sealed class ExpectedTypeBinder : System.Runtime.Serialization.SerializationBinder
-    {
-        private readonly System.Type Expected_;
-
-        public ExpectedTypeBinder(System.Type expected)
+        private static byte[] GetEntropy(string password)
         {
-            Expected_ = expected;
+            return (password == string.Empty) ? null : Encoding.Unicode.GetBytes(password);
         }
 
-        public override System.Type BindToType(string assemblyName, string typeName)
+        private static DataProtectionScope GetDataProtectionScope(bool usesLocalMachine)
         {
-            if (typeName == Expected_.FullName && assemblyName == Expected_.Assembly.FullName) return Expected_;
-            throw new System.Runtime.Serialization.SerializationException(string.Format("{0}, {1} isn't {2}", typeName, assemblyName, Expected_.AssemblyQualifiedName));
-        }
-    }
-
-    /// <summary>
-    /// Exchanges decryption requests and responses over a named pipe.
-    /// </summary>
-    public static class StreamMessaging
-    {
-        /// <summary>
-        /// intended to be paired with DecrypServer namespace
-        /// </summary>
-        private const string PIPE_SERVER_NAME = "DECRYPTORPIPE";
-        private const int BUFFER_SIZE = 512;
-
-
-        /// <summary>
-        /// Current implementation for this demo allows one named pipe only
-        /// </summary>
-        public const int MAX_NUMBER_OF_SERVER_INSTANCES = 1;
-
-
-        public static void Send<T>(System.IO.Stream stream, T data)
-        {
-            var buffer = new System.IO.MemoryStream(BUFFER_SIZE);
-            new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(buffer, data);
-            stream.Write(buffer.GetBuffer(), 0, (int)buffer.Length);
+            return usesLocalMachine ? DataProtectionScope.LocalMachine : DataProtectionScope.CurrentUser;
         }
 
-        public static T Receive<T>(System.IO.Stream stream)
+        public static string Encrypt(string data, string password, bool usesLocalMachine)
         {
-            return (T)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new ExpectedTypeBinder(typeof(T)) }.Deserialize(stream);
+            var plainTextData = Encoding.Unicode.GetBytes(data);
+
+            var encryptedData = ProtectedData.Protect(plainTextData, GetEntropy(password), GetDataProtectionScope(usesLocalMachine));
+
+            return Convert.ToBase64String(encryptedData);
         }
 
-        /// <summary>
-        /// highClient
-        /// </summary>
-        public static string RequestCryptoData(string encryptedData, string entropy, bool useLocalMachine)
+        public static string Decrypt(string data, string password, bool usesLocalMachine)
         {
-            using (var stream = new System.IO.Pipes.NamedPipeClientStream(".", PIPE_SERVER_NAME, PipeDirection.InOut))
-            {
-                // Server connection
-                stream.Connect(10000);
+            var encryptedData = Convert.FromBase64String(data);
 
-                var data = new Data { EncryptedData = encryptedData, Entropy = entropy, UseLocalMachine = useLocalMachine };
-                Send(stream, data);
+            var plainTextData = ProtectedData.Unprotect(encryptedData, GetEntropy(password), GetDataProtectionScope(usesLocalMachine));
 
-                try { stream.WaitForPipeDrain(); } catch (System.PlatformNotSupportedException) { }
-                return Receive<string>(stream);
-            }
-        }
-
-        /// <summary>
-        /// lowClient
-        /// </summary>
-        public static void ResponseCryptoData()
-        {
-            using (var stream = new System.IO.Pipes.NamedPipeServerStream(PIPE_SERVER_NAME, PipeDirection.InOut, 1))
-            {
-                stream.WaitForConnection();
-
-                var data = Receive<Data>(stream);
-
-                var decryptedData = string.Empty;
-
-                decryptedData = DataProtector.Decrypt(data.EncryptedData, data.Entropy, data.UseLocalMachine);
-
-                Send(stream, decryptedData);
-
-                try { stream.WaitForPipeDrain(); } catch (System.PlatformNotSupportedException) { }
-                stream.Disconnect();
-            }
+            return Encoding.Unicode.GetString(plainTextData);
         }
     }
 }

@@ -82,15 +82,13 @@ namespace Infrastructure.Security.Cryptography.DataProtection
         /// </summary>
         public static void ResponseCryptoData()
         {
-            using (var stream = new System.IO.Pipes.NamedPipeServerStream(PIPE_SERVER_NAME, PipeDirection.InOut, 1))
+            using (var stream = new System.IO.Pipes.NamedPipeServerStream(PIPE_SERVER_NAME, PipeDirection.InOut, MAX_NUMBER_OF_SERVER_INSTANCES))
             {
                 stream.WaitForConnection();
 
                 var data = Receive<Data>(stream);
 
-                var decryptedData = string.Empty;
-
-                decryptedData = DataProtector.Decrypt(data.EncryptedData, data.Entropy, data.UseLocalMachine);
+                var decryptedData = DataProtector.Decrypt(data.EncryptedData, data.Entropy, data.UseLocalMachine);
 
                 Send(stream, decryptedData);
 

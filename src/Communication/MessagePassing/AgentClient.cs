@@ -13,7 +13,7 @@ namespace Infrastructure.Communication.MessagePassing
         /// </summary>
         public static void Send( string server_name, string locator, int message_id, object instance )
         {
-            var serializer = instance.GetType().Name.StartsWith( "<>f__AnonymousType" ) ? (ObjectSerializer)new AnonymousObjectSerializer() : (ObjectSerializer)new ObjectSerializer();
+            var serializer = instance.GetType().Name.StartsWith( "<>f__AnonymousType" ) ? (ObjectSerializer)new AnonymousObjectSerializer() : new ObjectSerializer();
 
             new ClientMessagePassing( server_name, locator ).SendMessage( message_id, serializer.Serialize( instance ) );
         }

@@ -8,13 +8,13 @@ namespace Infrastructure.HelperClasses
     /// </summary>
     public static class ConsoleLogger
     {
-        private static object L_ = new object();
+        private static object Lock_ = new object();
 
 
         #region Private Methods
         private static void WriteLine(ConsoleColor color, string message, params object[] args)
         {
-            lock (L_)
+            lock (Lock_)
             {
                 var currentColor = Console.ForegroundColor;
                 Console.ForegroundColor = color;

@@ -39,13 +39,13 @@ namespace Infrastructure.Security.DirectoryServices
 
             string filter = String.Format("(&(objectCategory=user)(mail={0}))", escapedEmail);
 
-            string[] _PROPERTIES_TO_LOAD = { "memberof" };
+            string[] propertiesToLoad = { "memberof" };
 
             using (var root = new DirectoryEntry())
-            using (var bodySearcher = new DirectorySearcher(root, filter, _PROPERTIES_TO_LOAD))
+            using (var searcher = new DirectorySearcher(root, filter, propertiesToLoad))
             {
                 //only one result is expected. 
-                var searchResult = bodySearcher.FindOne();
+                var searchResult = searcher.FindOne();
 
                 if (null != searchResult)
                 {

@@ -7,10 +7,10 @@ namespace Infrastructure.HelperClasses
         #region Infrastructure.Security.Cryptography
 
         /// <summary>
-        /// Converts byte paramter to base64 metated string.
+        /// Converts byte parameter to base64 encoded string.
         /// </summary>
         /// <param name="value">Array of byte</param>
-        /// <returns>Base64 metated string</returns>
+        /// <returns>Base64 encoded string</returns>
         public static string ToBase64String(this byte[] value)
         {
             return Convert.ToBase64String(value);

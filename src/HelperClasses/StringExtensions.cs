@@ -8,10 +8,10 @@ namespace Infrastructure.HelperClasses
         #region Infrastructure.Security.Cryptography
 
         /// <summary>
-        /// Coverts base64 metatd string to array of byte.
+        /// Converts base64 encoded string to array of byte.
         /// </summary>
-        /// <param name="value">Base64 metated string</param>
-        /// <returns>Arrat of byte</returns>
+        /// <param name="value">Base64 encoded string</param>
+        /// <returns>Array of byte</returns>
         public static byte[] FromBase64String(this string value)
         {
             return Convert.FromBase64String(value);
